@@ -26,7 +26,7 @@ namespace ChannelManagement
             public SdlUtils.SdlImage WebsiteLogo;
             public List<SdlUtils.Structs.RoomTypeImageStruct> RoomTypeImages;
             public List<BDCOpportunity> Opportunities;
-            public ChannelProperty ChannelProperty;
+            public Classes.ChannelProperty ChannelProperty;
             public List<WebRoomType> OnlineRoomTypes;
             public string HotelCode;
         }
@@ -90,7 +90,7 @@ namespace ChannelManagement
         public struct VenueChannelInfos
         {
             public List<VenueChannelInfo> Channels;
-            public List<ChannelProperty> ChannelProperties;
+            public List<Classes.ChannelProperty> ChannelProperties;
         }
     }
 }

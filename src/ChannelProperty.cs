@@ -5,7 +5,7 @@ using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
 using ChannelManagement.Channels;
 using ChannelManagement.Classes;
-using ChannelManagementStructs;
+using static ChannelManagement.ChannelManagementStructs;
 using SBase;
 using SdlUtils;
 using SdlUtils.Enums;

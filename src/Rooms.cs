@@ -6,6 +6,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Enums = SdlUtils.Enums;
+using SdlImage = SdlUtils.SdlImage;
+using VenueChannelInfo = SPMS2CRS.VenueChannelInfo;
 using static ChannelManagement.ChannelManagementStructs;
 
 namespace ChannelManagement

@@ -4,6 +4,7 @@ using SdlUtils;
 using SdlUtils.Enums;
 using SdlUtils.Structs;
 using SPMS2CRS;
+using SdlImage = SdlUtils.SdlImage;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -210,7 +211,7 @@ namespace ChannelManagement
                 lVenue.Longitude = pVenue.Longitude;
                 lVenue.Latitude = pVenue.Latitude;
                 lVenue.EnforceModeOfTravel = pVenue.EnforceOnlineModeOfTravel;
-                lVenue.EnforceBusinessSource = pVenue.EnforceBussinessSource;
+                lVenue.EnforceBusinessSource = pVenue.EnforceOnlineBusinessSource;
 
                 foreach (SdlReservationStatus lStatus in SdlCache.ReservationStatuses)
                 {

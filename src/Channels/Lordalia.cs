@@ -8,6 +8,7 @@ using SdlUtils;
 using SdlUtils.Enums;
 using SdlUtils.Structs;
 using SPMS2CRS;
+using SdlImage = SdlUtils.SdlImage;
 
 namespace ChannelManagement.Channels
 {
@@ -1013,7 +1014,7 @@ namespace ChannelManagement.Channels
 
                 if (Result.GalleryImages.Count <= 16)
                 {
-                    for (int c = 0; c < (16 - Result.GalleryImages.Count); c++)
+                    for (int c = 0, lMissing = 16 - Result.GalleryImages.Count; c < lMissing; c++)
                     {
                         Result.GalleryImages.Add(new ChannelManagementStructs.ImageStruct
                         {
@@ -1251,6 +1252,12 @@ namespace ChannelManagement.Channels
         {
             public ChannelManagementStructs.ImageStruct LogoImage;
             public List<ChannelManagementStructs.ImageStruct> GalleryImages;
+        }
+
+        public struct LordaliaSpecial
+        {
+            public int SpecialID;
+            public string Description;
         }
 
         public struct LordaliaGuestFieldSettings
