@@ -261,7 +261,7 @@ namespace SdlUtils
         public bool UploadRoomInfo(byte[] pData)
         {
             var lRoom = read<SdlRoom>(pData);
-            if (lRoom.VenueID <= 0 || lRoom.ProductID <= 0)
+            if (lRoom.VenueID <= 0 || lRoom.ProductID <= 0 || string.IsNullOrEmpty(lRoom.ProductName))
                 return false;
             if (lRoom.RoomID <= 0)
                 lRoom.RoomID = newID();
@@ -273,7 +273,8 @@ namespace SdlUtils
         public bool DeleteVenueRoom(int pRoomID, int pVenueID)
         {
             RoomLinks.RemoveAll(L => L.RoomID == pRoomID);
-            return Rooms.RemoveAll(R => R.RoomID == pRoomID && R.VenueID == pVenueID) > 0;
+            Rooms.RemoveAll(R => R.RoomID == pRoomID && R.VenueID == pVenueID);
+            return true;
         }
 
         private IEnumerable<SdlRoom.ChannelRooms> links(int pVenueID, int pChannelID)
