@@ -624,7 +624,8 @@ namespace SdlUtils
 
         public bool DeleteImageInfo(string pTableName, string pFieldName, int pVenueID, int pTagID, string pTagFieldName)
         {
-            return Images.RemoveAll(I => I.TableName == pTableName && I.FieldName == pFieldName && I.VenueID == pVenueID && I.TagID == pTagID) > 0;
+            Images.RemoveAll(I => I.TableName == pTableName && I.FieldName == pFieldName && I.VenueID == pVenueID && I.TagID == pTagID);
+            return true;
         }
 
         public bool UploadGalleryImages(byte[] pData, int pChannelPropertyID)

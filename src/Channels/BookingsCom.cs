@@ -511,7 +511,7 @@ namespace ChannelManagement.Channels
                 {
                     foreach (SdhProductType PT in SdlCache.ProductTypes)
                     {
-                        if (PT.IsActive && PT.ProductTypeType == SdlUtils.Enums.ProductTypeTypes.NONE)
+                        if (PT.IsActive && PT.ProductTypeType == SdlUtils.Enums.ProductTypeTypes.Accommodation)
                         {
                             RoomTypeImageStruct lImages = lRoomTypesImages.Find(R => R.ProductTypeID == PT.ProductTypeID);
 
@@ -665,7 +665,7 @@ namespace ChannelManagement.Channels
 
                 foreach (SdhProductType T in SdlCache.ProductTypes)
                 {
-                    if (T.IsActive && T.ProductTypeType == SdlUtils.Enums.ProductTypeTypes.NONE && T.Is24Hours)
+                    if (T.IsActive && T.ProductTypeType == SdlUtils.Enums.ProductTypeTypes.Accommodation && T.Is24Hours)
                     {
                         bool lFound = false;
 
@@ -702,7 +702,7 @@ namespace ChannelManagement.Channels
                             }
                         }
 
-                        if (!lFound && SdlCache.Products.Any(Prod => Prod.ProductTypeID == T.ProductTypeID && Prod.IsActive) && T.IsActive && T.ProductTypeType == SdlUtils.Enums.ProductTypeTypes.NONE && T.Is24Hours)
+                        if (!lFound && SdlCache.Products.Any(Prod => Prod.ProductTypeID == T.ProductTypeID && Prod.IsActive) && T.IsActive && T.ProductTypeType == SdlUtils.Enums.ProductTypeTypes.Accommodation && T.Is24Hours)
                         {
                             WebRoomType lSembereWebRoomType = new WebRoomType();
 
