@@ -833,6 +833,8 @@ namespace SdlUtils
 
         public bool DeleteVenueProducts(int pVenueID)
         {
+            var lProductIDs = Products.Where(P => P.VenueID == pVenueID).Select(P => P.ProductID).ToList();
+            Images.RemoveAll(I => I.TableName == "SdProducts" && I.VenueID == pVenueID && lProductIDs.Contains(I.TagID));
             Products.RemoveAll(P => P.VenueID == pVenueID);
             return true;
         }
