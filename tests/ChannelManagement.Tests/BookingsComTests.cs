@@ -204,6 +204,23 @@ namespace ChannelManagement.Tests
         }
 
         [Fact]
+        public void ARoomTypeImageIsSavedAndUploadedOrDeleted()
+        {
+            string lMessage;
+            Assert.True(ChannelProperty.UploadRoomTypeImage(new SdlImage { Image = Pms.Picture(Color.Red), BDCTagID = 3 }, Pms.VenueID, 11, "Image3"));
+            var lImageID = SdlCache.GetProductType(11).Image3ID;
+            Assert.Equal(3, new SdlImage(lImageID).BDCTagID);
+            Assert.Single(SdlCache.PMS2WEB.Images);
+
+            Assert.True(ChannelProperty.UploadRoomTypeImage(new SdlImage(), Pms.VenueID, 11, "Image3"));
+
+            Assert.Equal(-1, SdlCache.GetProductType(11).Image3ID);
+            Assert.Null(SdlImage.GetBitmap(lImageID));
+            Assert.Empty(SdlCache.PMS2WEB.Images);
+            Assert.False(ChannelProperty.RemoveRoomTypeFromProperty(mPropertyID + 1, 11, out lMessage));
+        }
+
+        [Fact]
         public void RoomTypesMatchByRoomCodeAndUnmatchedOnesAreListed()
         {
             uploadRoomTypes(1, 1);

@@ -55,11 +55,13 @@ namespace ChannelManagement.Tests
         [Fact]
         public void BookingComLeavesOutRoomTypesOnAnotherProperty()
         {
+            uploadRooms(545, -1);
             uploadRooms(Pms.Booking, 500, 103);
 
             var lRooms = new Rooms(Pms.VenueID, Pms.Booking, 501).GetVenueChannelRooms();
 
             Assert.Equal(new[] { 101, 102 }, lRooms.Select(R => R.ProductID));
+            Assert.Equal(new[] { 0, 500 }, Rooms.GetRoomTypesFromWeb(Pms.VenueID, Pms.Booking).Select(T => T.ChannelPropertyID));
         }
 
         [Fact]
