@@ -219,7 +219,7 @@ namespace SdlUtils
             {
                 lChannel.mVenueChannel.Rates = ChannelManagerRates
                     .Where(R => R.VenueID == pVenueID && R.ChannelID == lChannel.mChannel.ChannelID)
-                    .Select(R => new VenueChannelRatesStruct { RateNameID = R.RateNameID, ChannelPropertyID = R.ChannelPropertyID }).ToList();
+                    .Select(R => new VenueChannelRatesStruct { RateNameID = R.RateNameID }).ToList();
             }
             pData = write(lChannels.ToArray());
             return true;

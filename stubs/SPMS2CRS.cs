@@ -28,7 +28,6 @@ namespace SPMS2CRS
     public struct VenueChannelRatesStruct
     {
         public int RateNameID;
-        public int ChannelPropertyID;
     }
 
     [Serializable]
@@ -53,7 +52,6 @@ namespace SPMS2CRS
         public string IncludedPriceText3;
         public string IncludedPriceText4;
         public List<VenueChannelRatesStruct> Rates;
-        public DateTime ContractAcceptedDate;
 
         [Serializable]
         public struct SaveCommsStruct

@@ -428,10 +428,7 @@ namespace SdlUtils
         {
             public enum RateTypes
             {
-                Per_Reservation = 0,
-                Per_Person = 1,
-                Per_Unit = 2,
-                Sliding = 3
+                Per_Reservation = 0
             }
 
             public int mMonthRateID;
