@@ -16,7 +16,7 @@ namespace SdlUtils
     public class PMS2WEBService
     {
         #region Held data
-        public class ImageKey
+        public class HeldImage
         {
             public string TableName;
             public string FieldName;
@@ -65,7 +65,7 @@ namespace SdlUtils
         public List<ChannelProperty> ChannelProperties = new List<ChannelProperty>();
         public List<SdlDB.BDCUploadStruct> BookingComUploads = new List<SdlDB.BDCUploadStruct>();
         public List<GalleryImage> GalleryImages = new List<GalleryImage>();
-        public List<ImageKey> Images = new List<ImageKey>();
+        public List<HeldImage> Images = new List<HeldImage>();
         public List<SdhRateName> RateNames = new List<SdhRateName>();
         public List<SdhRate.RateValues> RateValues = new List<SdhRate.RateValues>();
         public List<SdlVenueChannel.ChannelManagerRateInfo> ChannelManagerRates = new List<SdlVenueChannel.ChannelManagerRateInfo>();
@@ -612,7 +612,7 @@ namespace SdlUtils
             if (pImage == null || read<Bitmap>(pImage) == null)
                 return false;
             DeleteImageInfo(pTableName, pFieldName, pVenueID, pTagID, pTagFieldName);
-            Images.Add(new ImageKey { TableName = pTableName, FieldName = pFieldName, VenueID = pVenueID, TagID = pTagID, Image = pImage });
+            Images.Add(new HeldImage { TableName = pTableName, FieldName = pFieldName, VenueID = pVenueID, TagID = pTagID, Image = pImage });
             return true;
         }
 
