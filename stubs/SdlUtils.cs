@@ -378,13 +378,13 @@ namespace SdlUtils
         public static string GetRateName(int pRateNameID)
         {
             var lRateName = find(pRateNameID);
-            return lRateName == null ? string.Empty : lRateName.Name;
+            return lRateName == null || lRateName.Name == null ? string.Empty : lRateName.Name;
         }
 
         public static string getRateDescription(int pRateNameID)
         {
             var lRateName = find(pRateNameID);
-            return lRateName == null ? string.Empty : lRateName.Description;
+            return lRateName == null || lRateName.Description == null ? string.Empty : lRateName.Description;
         }
 
         public static bool IsPackageInclusive(int pRateNameID)

@@ -838,7 +838,7 @@ namespace ChannelManagement.Channels
                                     ProductTypeID = PT.ProductTypeID,
                                     Name = PT.Name,
                                     RoomCount = 0,
-                                    Description = PT.Description,
+                                    Description = string.IsNullOrEmpty(PT.InternetDescription) ? PT.Description : PT.InternetDescription,
                                     ChildPolicy = PT.ChildPolicy,
                                     MaxGuests = PT.MaxPax,
                                     MaxAdults = 0,

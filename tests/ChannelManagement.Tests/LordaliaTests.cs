@@ -91,8 +91,10 @@ namespace ChannelManagement.Tests
         public void RoomTypesWithRoomsAreUploadedAndEachPmsTypeSaved()
         {
             SdlCache.PMS2WEB.RoomTypeFacilities.Add(new SdlRoomType.RoomTypeFacility { FacilityID = 1, Description = "Wifi" });
+            SdlCache.GetProductType(11).Description = "Family room";
             var lTypes = Lordalia.GetRoomTypes(Pms.VenueID);
             Assert.Equal(new[] { "Double", "Family" }, lTypes.Select(T => T.Name));
+            Assert.Equal("Family room", lTypes[1].Description);
             var lDouble = lTypes[0];
             lDouble.RoomCount = 2;
             lDouble.Description = "Sea facing double";
@@ -101,6 +103,7 @@ namespace ChannelManagement.Tests
             lDouble.Image1Changed = true;
             var lFamily = lTypes[1];
             lFamily.ChildPolicy = "Children welcome";
+            lFamily.Description = "Stone chalet by the dam";
 
             Assert.True(Lordalia.UploadRoomTypes(new List<Lordalia.RoomTypeDetails> { lDouble, lFamily }, Pms.VenueID).Result);
 
@@ -108,7 +111,7 @@ namespace ChannelManagement.Tests
             Assert.Equal(3, SdlCache.GetProductType(10).MaxPax);
             Assert.Equal("Children welcome", SdlCache.GetProductType(11).ChildPolicy);
             Assert.NotNull(Lordalia.GetRoomTypes(Pms.VenueID)[0].Image1);
-            Assert.Equal("Sea facing double", Lordalia.GetRoomTypes(Pms.VenueID)[0].Description);
+            Assert.Equal(new[] { "Sea facing double", "Stone chalet by the dam" }, Lordalia.GetRoomTypes(Pms.VenueID).Select(T => T.Description));
             Assert.Equal(new[] { "Wifi" }, Lordalia.GetAllRoomTypeFacilities().Select(F => F.Description));
 
             lDouble.Image1 = null;

@@ -63,6 +63,16 @@ namespace ChannelManagement.Tests
         }
 
         [Fact]
+        public void ARateWithoutADescriptionGoesToAChannel()
+        {
+            SdlCache.RateNames.Add(new SdhRateName { RateNameID = 9, Name = "Walk-in" });
+            Pms.AddMonthRate(9, 0, -1, 10, 1, 700);
+
+            Assert.True(new Rates(Pms.VenueID, Pms.Booking).UploadVenueChannelRates(new List<RatesSetup> { new RatesSetup { PublictRateID = 9 } }, 3).Result);
+            Assert.Equal("", SdlCache.PMS2WEB.RateNames.Single().Description);
+        }
+
+        [Fact]
         public void UploadingAPackageToAChannelPutsItsExtrasInThePackageCategories()
         {
             addExtras(Pms.Package, 1, 2);
