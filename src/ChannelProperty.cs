@@ -118,7 +118,7 @@ namespace ChannelManagement
                     SPMS2CRS.ChannelProperty prop = new SPMS2CRS.ChannelProperty();
                     using (var ms = new MemoryStream(arrData))
                     {
-                        var bf = new BinaryFormatter();
+                        var bf = new BinaryFormatter { Binder = new CrsTypesBinder() };
                         prop = (SPMS2CRS.ChannelProperty)bf.Deserialize(ms);
                     }
                     retVal = Classes.ChannelProperty.Map(prop);
@@ -168,7 +168,7 @@ namespace ChannelManagement
                 SdlActivityLog.AddActivity("User successfully uploaded Booking.Com details.", ActivityCategory.Venue, -1, pActiveUserID);
                 using (var ms = new MemoryStream(arrData))
                 {
-                    var bf = new BinaryFormatter();
+                    var bf = new BinaryFormatter { Binder = new CrsTypesBinder() };
                     upload = (SPMS2CRS.SdlDB.BDCUploadStruct)bf.Deserialize(ms);
                 }
                 pChannelProperty = Classes.ChannelProperty.Map(upload.ChannelProperty);
@@ -312,6 +312,8 @@ namespace ChannelManagement
                     }
                     break;
             }
+            if (!prod.Save())
+                return false;
             return SdlCache.PMS2WEB.DeleteImageInfo("SdRoomTypes", pImageFieldName, pVenueID, pProductTypeID, "ProductTypeID");
         }
 
@@ -324,7 +326,7 @@ namespace ChannelManagement
             {
                 using (var ms = new MemoryStream(arrData))
                 {
-                    BinaryFormatter bf = new BinaryFormatter();
+                    BinaryFormatter bf = new BinaryFormatter { Binder = new CrsTypesBinder() };
                     temp = ((SPMS2CRS.SdlImage.ImageStruct[])bf.Deserialize(ms)).ToList();
                 }
                 if (!SdlCache.ListIsNullOrEmpty(temp))

@@ -190,7 +190,7 @@ namespace ChannelManagement
                                         ResponseStruct CategoriesResponse = createCRSPackageCategories(ref CRSExtrasProductTypeID, ref CRSExtrasTaxedProductTypeID, this.mChannelID);
                                         if (!CategoriesResponse.Result)
                                         {
-                                            response = CategoriesResponse;
+                                            return CategoriesResponse;
                                         }
 
                                         SdlProduct[] LoadedProducts = loadProductsFromWeb();
@@ -679,7 +679,8 @@ namespace ChannelManagement
             {
                 tChannel = ((ChannelID)mChannelID).ToString();
             }
-            SdlActivityLog.AddActivity("User successfully uploaded channel rates - " + tRateName + " to : " + tChannel, ActivityCategory.Channels, -1, pActiveUserID);
+            if (Uploaded)
+                SdlActivityLog.AddActivity("User successfully uploaded channel rates - " + tRateName + " to : " + tChannel, ActivityCategory.Channels, -1, pActiveUserID);
             return Uploaded;
         }
 
@@ -871,7 +872,7 @@ namespace ChannelManagement
                         {
                             using (MemoryStream mStream = new MemoryStream(tData))
                             {
-                                BinaryFormatter bFormatter = new BinaryFormatter();
+                                BinaryFormatter bFormatter = new BinaryFormatter { Binder = new CrsTypesBinder() };
                                 tChannelRoomRatesStruct = (List<SdlRoomType.PolicySetup>)bFormatter.Deserialize(mStream);
                             }
                         }
@@ -941,7 +942,7 @@ namespace ChannelManagement
                 if (SdlCache.PMS2WEB.GetVenueChannelRateRules(pVenueID, pChannelID, pPublicRateID, out mData))
                 {
                     MemoryStream vmStream = new MemoryStream(mData);
-                    BinaryFormatter vbFormatter = new BinaryFormatter();
+                    BinaryFormatter vbFormatter = new BinaryFormatter { Binder = new CrsTypesBinder() };
                     mRateRules = (RateRule.Rule[])vbFormatter.Deserialize(vmStream);
                     vmStream.Close();
                 }
@@ -1070,15 +1071,15 @@ namespace ChannelManagement
                 if (SdlCache.PMS2WEB.GetVenueChannelRateRules(pVenueID, pChannelID, pPublicRateID, out mData))
                 {
                     MemoryStream vmStream = new MemoryStream(mData);
-                    BinaryFormatter vbFormatter = new BinaryFormatter();
+                    BinaryFormatter vbFormatter = new BinaryFormatter { Binder = new CrsTypesBinder() };
                     mRateRules = (RateRule.Rule[])vbFormatter.Deserialize(vmStream);
                     vmStream.Close();
                 }
 
-                List<RateRule.Rule> RateRulesForDeActivation = mRateRules.Where(R => pRateRuleIDs.Contains(R.RateRuleID)).ToList();
+                List<RateRule.Rule> RateRulesForDeActivation = mRateRules?.Where(R => pRateRuleIDs.Contains(R.RateRuleID)).ToList();
                 if (RateRulesForDeActivation != null && RateRulesForDeActivation.Count > 0)
                 {
-                    deActivateRateRules(RateRulesForDeActivation, pChannelID);
+                    return deActivateRateRules(RateRulesForDeActivation, pChannelID);
                 }
             }
             catch (Exception ex)
@@ -1163,6 +1164,10 @@ namespace ChannelManagement
 
                             return SdlCache.PMS2WEB.UploadRateRules(mData);
                         }
+                    }
+                    else
+                    {
+                        return false;
                     }
 
                     #endregion Upload Rate Rules
@@ -1424,7 +1429,11 @@ namespace ChannelManagement
             bool RatesForCreation = false;
             int tProductID = -1;
 
-            createCRSPackageCategories(ref CRSProdPackageCategoryID, ref CRSTaxedProdPackageCategoryID, pChannelID);
+            ResponseStruct CategoriesResponse = createCRSPackageCategories(ref CRSProdPackageCategoryID, ref CRSTaxedProdPackageCategoryID, pChannelID);
+            if (!CategoriesResponse.Result)
+            {
+                return CategoriesResponse;
+            }
 
             SdlProduct[] LoadedProducts = loadProductsFromWeb();
             
@@ -1504,13 +1513,14 @@ namespace ChannelManagement
                 {
                     using (System.IO.MemoryStream mStream = new System.IO.MemoryStream(data))
                     {
-                        BinaryFormatter bFormatter = new BinaryFormatter();
+                        BinaryFormatter bFormatter = new BinaryFormatter { Binder = new CrsTypesBinder() };
                         Products = (SdlProduct[])bFormatter.Deserialize(mStream);
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                Utils.WriteLog(ex, Utils.LogType.Error);
                 Products = null;
              }
 
@@ -1551,8 +1561,9 @@ namespace ChannelManagement
 
                 return SdlCache.PMS2WEB.UploadRateName(data);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Utils.WriteLog(ex, Utils.LogType.Error);
                 return false;
             }
         }

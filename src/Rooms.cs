@@ -341,7 +341,7 @@ namespace ChannelManagement
 				{
 					using (MemoryStream stream = new MemoryStream(funcDataResult))
 					{
-						System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bf = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+						System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bf = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter { Binder = new CrsTypesBinder() };
 						mExistingRooms = (SdlRoom[])bf.Deserialize(stream);
 					}
 				}
@@ -368,14 +368,14 @@ namespace ChannelManagement
 				{
 					using (MemoryStream stream = new MemoryStream(funcDataResult))
 					{
-						System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bf = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+						System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bf = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter { Binder = new CrsTypesBinder() };
 						webRoomTypes = (SdlRoomType[])bf.Deserialize(stream);
 					}
 				}
 				if (webRoomTypes != null && webRoomTypes.Length > 0)
 				{
 					var mRooms = new Rooms(pVenueID, pChannelID, -1);
-					var mChannelRooms = mRooms.GetChannelRoomsLinkedToChannel();
+					var mChannelRooms = mRooms.GetChannelRoomsLinkedToChannel() ?? new List<SdlRoom.ChannelRooms>();
 					for (int i = 0; i < webRoomTypes.Length; i++)
 					{
 						var mChannelRoom = mChannelRooms.Find(R => webRoomTypes[i].ProductTypeID == SdlCache.getProductTypeID(R.ProductID));
@@ -456,6 +456,7 @@ namespace ChannelManagement
 				}
 				catch
 				{
+					throw;
 				}
 			}
 			catch (Exception ex) { Utils.WriteLog(ex); throw new Exception("Could not load Room types images", ex); }
@@ -473,7 +474,7 @@ namespace ChannelManagement
 				{
 					MemoryStream stream = new MemoryStream(funcDataResult);
 
-					System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bf = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+					System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bf = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter { Binder = new CrsTypesBinder() };
 					mResult = (List<SdlRoomType.RoomTypeFacility>)bf.Deserialize(stream);
 					stream.Close();
 
@@ -523,7 +524,7 @@ namespace ChannelManagement
 				{
 					using (MemoryStream stream = new MemoryStream(funcDataResult))
 					{
-						System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bf = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+						System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bf = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter { Binder = new CrsTypesBinder() };
 						mRoomIDs = (List<int>)bf.Deserialize(stream);
 					}
 				}
@@ -543,7 +544,7 @@ namespace ChannelManagement
 				{
 					using (MemoryStream stream = new MemoryStream(funcDataResult))
 					{
-						System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bf = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+						System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bf = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter { Binder = new CrsTypesBinder() };
 						mRooms = (List<SdlRoom.ChannelRooms>)bf.Deserialize(stream);
 					}
 				}

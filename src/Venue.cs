@@ -65,7 +65,7 @@ namespace ChannelManagement
 
                 //Calendar Display
                 string[] lSplitDisplayIDs = SdlCache.ActiveVenueFromDB.CalendarDisplay.Split(new char[] { ',' });
-                int[] lDisRatesIDs = new int[2];
+                int[] lDisRatesIDs = new int[lSplitDisplayIDs.Length];
                 if (lSplitDisplayIDs != null && lSplitDisplayIDs.Length > 0)
                 {
                     for (int i = 0; i < lSplitDisplayIDs.Length; i++)
@@ -137,7 +137,7 @@ namespace ChannelManagement
                 {
                     using (lMemStr = new MemoryStream(lVenueBytes))
                     {
-                        BinaryFormatter formatter = new BinaryFormatter();
+                        BinaryFormatter formatter = new BinaryFormatter { Binder = new CrsTypesBinder() };
                         lVenue = (SdlVenue)formatter.Deserialize(lMemStr);
                     }
                 }
@@ -291,7 +291,7 @@ namespace ChannelManagement
                     formatter.Serialize(lMemStr, lVenue);
                 }
 
-                if (SdlCache.PMS2WEB.UploadVenueInfo(lMemStr.ToArray()))
+                if (SdlCache.Interfaces.CRSSync && SdlCache.PMS2WEB.UploadVenueInfo(lMemStr.ToArray()))
                     pVenue.UpdateCRSActive(true);
                 else
                 {
@@ -427,7 +427,7 @@ namespace ChannelManagement
         {
             ResponseStruct lResult = new ResponseStruct
             {
-                Result = true,
+                Result = false,
                 CaptionText = SdlResources.getValue("strResult"),
                 MessageText = SdlResources.getValue("strNotRemVen")
             };

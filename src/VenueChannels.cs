@@ -25,7 +25,7 @@ namespace ChannelManagement
                 {
                     using (var ms = new MemoryStream(arrData))
                     {
-                        var bf = new BinaryFormatter();
+                        var bf = new BinaryFormatter { Binder = new CrsTypesBinder() };
                         retVal = ((SPMS2CRS.VenueChannelInfo[])bf.Deserialize(ms)).ToList();
                     }
                 }
@@ -55,7 +55,7 @@ namespace ChannelManagement
                 {
                     using (var ms = new MemoryStream(arrData))
                     {
-                        var bf = new BinaryFormatter();
+                        var bf = new BinaryFormatter { Binder = new CrsTypesBinder() };
                         retVal = ((SPMS2CRS.SdlVenueChannel.SaveCommsStruct[])bf.Deserialize(ms)).ToList();
                     }
                 }

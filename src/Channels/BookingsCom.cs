@@ -24,13 +24,14 @@ namespace ChannelManagement.Channels
                 {
                     using (MemoryStream ms = new MemoryStream(BinaryData))
                     {
-                        BinaryFormatter bf = new BinaryFormatter();
+                        BinaryFormatter bf = new BinaryFormatter { Binder = new CrsTypesBinder() };
                         pPropertyInfo = (SPMS2CRS.SdlDB.PropertyInfoStruct)bf.Deserialize(ms);
                     }
                 }
             }
             catch (Exception ex)
             {
+                pMessage = ex.Message;
                 SBase.Utils.WriteLog(ex, SBase.Utils.LogType.Debug);
             }
 
@@ -50,7 +51,7 @@ namespace ChannelManagement.Channels
 
                     using (MemoryStream ms = new MemoryStream(lEWIPromos))
                     {
-                        BinaryFormatter bf = new BinaryFormatter();
+                        BinaryFormatter bf = new BinaryFormatter { Binder = new CrsTypesBinder() };
                         lBDCPromotions = (List<SPMS2CRS.BDCPromotion>)bf.Deserialize(ms);
                     }
 
@@ -121,7 +122,7 @@ namespace ChannelManagement.Channels
 
                     using (MemoryStream ms = new MemoryStream(lEWIOpportunities))
                     {
-                        BinaryFormatter bf = new BinaryFormatter();
+                        BinaryFormatter bf = new BinaryFormatter { Binder = new CrsTypesBinder() };
                         lBDCOpportunities = (List<SPMS2CRS.BDCOpportunity>)bf.Deserialize(ms);
                     }
 
@@ -370,7 +371,7 @@ namespace ChannelManagement.Channels
 
                     using (MemoryStream ms = new MemoryStream(pBytes))
                     {
-                        BinaryFormatter bf = new BinaryFormatter();
+                        BinaryFormatter bf = new BinaryFormatter { Binder = new CrsTypesBinder() };
                         lProperties = (SPMS2CRS.ChannelProperty[])bf.Deserialize(ms);
                     }
 
@@ -404,7 +405,7 @@ namespace ChannelManagement.Channels
 
                     using (MemoryStream ms = new MemoryStream(lRatePolicyBinary))
                     {
-                        BinaryFormatter bf = new BinaryFormatter();
+                        BinaryFormatter bf = new BinaryFormatter { Binder = new CrsTypesBinder() };
                         roomRateInfos = (List<SPMS2CRS.SdlRoomType.PolicySetup>)bf.Deserialize(ms);
                     }
                     if (!SdlCache.ListIsNullOrEmpty(roomRateInfos))
@@ -857,7 +858,7 @@ namespace ChannelManagement.Channels
 
                     using (MemoryStream ms = new MemoryStream(pBytes))
                     {
-                        BinaryFormatter bf = new BinaryFormatter();
+                        BinaryFormatter bf = new BinaryFormatter { Binder = new CrsTypesBinder() };
                         lSearchresults = (List<SPMS2CRS.AirbnbCancelReason>)bf.Deserialize(ms);
                     }
 
@@ -899,6 +900,7 @@ namespace ChannelManagement.Channels
             }
             catch (Exception ex)
             {
+                pMessage = ex.Message;
                 SBase.Utils.WriteLog(ex, SBase.Utils.LogType.Debug);
             }
 

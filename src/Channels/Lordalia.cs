@@ -46,7 +46,7 @@ namespace ChannelManagement.Channels
                 {
                     using (MemoryStream mAgents = new MemoryStream(bAgents))
                     {
-                        BinaryFormatter bfAgents = new BinaryFormatter();
+                        BinaryFormatter bfAgents = new BinaryFormatter { Binder = new CrsTypesBinder() };
                         Result = ((List<SdlAgent>)bfAgents.Deserialize(mAgents)).OrderBy(A => A.Name).ToList();
                     }
                 }
@@ -325,6 +325,10 @@ namespace ChannelManagement.Channels
                                 break;
                         }
                     }
+                }
+                else
+                {
+                    Result = new ResponseStruct { Result = false, MessageText = "Could not upload extra products, please try again !" };
                 }
 
                 if (Result.Result)
@@ -699,11 +703,12 @@ namespace ChannelManagement.Channels
                 byte[] b = null;
                 SdlVenue VC = new SdlVenue();
 
-                if (SdlCache.PMS2WEB.DownloadVenue(pVenueID, out b))
+                bool VenueDownloaded = SdlCache.PMS2WEB.DownloadVenue(pVenueID, out b);
+                if (VenueDownloaded)
                 {
                     using (MemoryStream ms = new MemoryStream(b))
                     {
-                        BinaryFormatter bf = new BinaryFormatter();
+                        BinaryFormatter bf = new BinaryFormatter { Binder = new CrsTypesBinder() };
                         VC = (SdlVenue)bf.Deserialize(ms);
                     }
                 }
@@ -733,7 +738,7 @@ namespace ChannelManagement.Channels
                     bNewVenueData = mNewVenueData.ToArray();
                 }
 
-                if (SdlCache.PMS2WEB.UploadVenueInfoNew(bNewVenueData))
+                if (VenueDownloaded && SdlCache.PMS2WEB.UploadVenueInfoNew(bNewVenueData))
                 {
                     VI.UpdateCRSActive(true);
                     Result = new ResponseStruct { Result = true, MessageText = "" };
@@ -966,7 +971,7 @@ namespace ChannelManagement.Channels
                     {
                         using (MemoryStream mProducts = new MemoryStream(bProducts))
                         {
-                            BinaryFormatter bfProducts = new BinaryFormatter();
+                            BinaryFormatter bfProducts = new BinaryFormatter { Binder = new CrsTypesBinder() };
                             Result = ((SdlProduct[])bfProducts.Deserialize(mProducts)).ToList();
                         }
                     }
@@ -1049,7 +1054,7 @@ namespace ChannelManagement.Channels
                 {
                     using (MemoryStream mSpecials = new MemoryStream(bSpecials))
                     {
-                        BinaryFormatter bfSpecials = new BinaryFormatter();
+                        BinaryFormatter bfSpecials = new BinaryFormatter { Binder = new CrsTypesBinder() };
                         Specials = ((SdlSpecial[])bfSpecials.Deserialize(mSpecials)).ToList();
                     }
 
@@ -1087,7 +1092,7 @@ namespace ChannelManagement.Channels
                 {
                     using (MemoryStream mSpecials = new MemoryStream(bSpecials))
                     {
-                        BinaryFormatter bfSpecials = new BinaryFormatter();
+                        BinaryFormatter bfSpecials = new BinaryFormatter { Binder = new CrsTypesBinder() };
                         Result = ((SdlChannelVenueSpecial[])bfSpecials.Deserialize(mSpecials)).OrderByDescending(S => S.SpecialID).ToList();
                     }
                 }
@@ -1130,7 +1135,7 @@ namespace ChannelManagement.Channels
                 {
                     using (MemoryStream mSpecials = new MemoryStream(bFacilities))
                     {
-                        BinaryFormatter bfSpecials = new BinaryFormatter();
+                        BinaryFormatter bfSpecials = new BinaryFormatter { Binder = new CrsTypesBinder() };
                         facilities = (List<SdlRoomType.RoomTypeFacility>)bfSpecials.Deserialize(mSpecials);
                     }
                 }

@@ -31,6 +31,11 @@ namespace ChannelManagement.Tests
             Assert.False(lStandard.Display);
             Assert.True(lChannelRates.Single(R => R.RateNameID == Pms.Package).Display);
             Assert.True(lChannelRates.Single(R => R.RateNameID == Pms.Package).IsPackage);
+
+            var lVenue = SdlCache.ActiveVenueFromDB;
+            lVenue.CalendarDisplay = "9,8," + Pms.Standard;
+            lVenue.Save();
+            Assert.True(new Venue(Pms.VenueID, Pms.Booking).GetVenueChannelsRates().Single(R => R.RateNameID == Pms.Standard).Display);
         }
 
         [Fact]
@@ -63,6 +68,8 @@ namespace ChannelManagement.Tests
 
             Assert.False(lResult.Result);
             Assert.Contains("CRS is Inactive", lResult.MessageText);
+            Assert.Empty(SdlCache.PMS2WEB.Venues);
+            Assert.False(new SdlVenueInfo(Pms.VenueID).CRSActive);
         }
 
         [Fact]
