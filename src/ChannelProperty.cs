@@ -28,11 +28,11 @@ namespace ChannelManagement
                     if (!string.IsNullOrEmpty(pull.ChannelProperty.PropertyName) && string.IsNullOrEmpty(pMessage))
                     {
                         retVal.ChannelProperty = Classes.ChannelProperty.Map(pull.ChannelProperty);
-                        retVal.ChannelProperty.CAPIAuthorised = BookingsCom.GetCAPIAuthorised(pVenueID, 84, -1);
+                        retVal.ChannelProperty.CAPIAuthorised = BookingsCom.GetCAPIAuthorised(pVenueID, (int)WebChannels.Booking, -1);
                         retVal.ChannelProperty.ChannelPropertyID = pChannelPropertyID;
                         retVal.ChannelProperty.HotelCode = pHotelCode;
                         retVal.HotelCode = pHotelCode;
-                        retVal.Channel = VenueChannels.GetVenueChannel(pVenueID, 84);
+                        retVal.Channel = VenueChannels.GetVenueChannel(pVenueID, (int)WebChannels.Booking);
                         retVal.VenueInfo = new SdlVenueInfo(pVenueID);
                         retVal.CancelPolicies = new List<WebRoomType.PolicySetup>();
                         if (pull.RoomRateSetups != null)
@@ -42,7 +42,7 @@ namespace ChannelManagement
                                 retVal.CancelPolicies.Add(WebRoomType.PolicySetup.Map(pull.RoomRateSetups[i]));
                             }
                         }
-                        retVal.WebRoomTypes = Rooms.GetWebRoomTypes(pVenueID, 84);
+                        retVal.WebRoomTypes = Rooms.GetWebRoomTypes(pVenueID, (int)WebChannels.Booking);
                         retVal.OnlineRoomTypes = new List<WebRoomType>();
                         if (pull.Rooms != null)
                         {

@@ -135,7 +135,7 @@ namespace ChannelManagement
                 {
                     foreach (var channel in retVal.Channels)
                     {
-                        if (channel.mChannel.ChannelID == 84)
+                        if (channel.mChannel.ChannelID == (int)WebChannels.Booking)
                         {
                             bookCom = true;
                         }

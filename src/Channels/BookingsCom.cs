@@ -209,7 +209,7 @@ namespace ChannelManagement.Channels
             {
                 SdlUser pInterfaceUser = new SdlUser();
 
-                if (pChannelProperty.ChannelID == 84) // Booking.com
+                if (pChannelProperty.ChannelID == (int)SdlUtils.Enums.WebChannels.Booking)
                 {
                     if (!checkMinREQD(pChannelProperty, pInterfaceUserID, out pInterfaceUser, out pMessage) || pInterfaceUser == null)
                         return false;
@@ -588,11 +588,11 @@ namespace ChannelManagement.Channels
 
                                 switch (pChannelID)
                                 {
-                                    case 84: // Booking.com
+                                    case (int)SdlUtils.Enums.WebChannels.Booking:
                                         room.RoomType = lLordaliaRoomType.BookingComRoomTypeID;
                                         room.ChannelTypeName = (!string.IsNullOrEmpty(lLordaliaRoomType.BookingComName) ? lLordaliaRoomType.BookingComName : lLordaliaRoomType.ProductTypeName);
                                         break;
-                                    case 545: // Airbnb
+                                    case (int)SdlUtils.Enums.WebChannels.Airbnb:
                                         room.ChannelTypeDescription = lLordaliaRoomType.AirBNBCategory;
                                         room.ChannelTypeName = (!string.IsNullOrEmpty(lLordaliaRoomType.AirBNBName) ? lLordaliaRoomType.AirBNBName : lLordaliaRoomType.ProductTypeName);
                                         break;
@@ -676,7 +676,7 @@ namespace ChannelManagement.Channels
                             {
                                 if (R.ProductTypeID == T.ProductTypeID)
                                 {
-                                    if (pChannelID == 84) // Booking.com
+                                    if (pChannelID == (int)SdlUtils.Enums.WebChannels.Booking)
                                     {
                                         if (R.ChannelPropertyID > 0 && R.ChannelPropertyID != pChannelPropertyID)
                                         {
@@ -797,11 +797,11 @@ namespace ChannelManagement.Channels
                     lWebRoomType.MaxPaxChild3 = R.MaxPaxChild3;
                     switch (pChannelID)
                     {
-                        case 84: // Booking.com
+                        case (int)SdlUtils.Enums.WebChannels.Booking:
                             lWebRoomType.BookingComName = R.ChannelTypeName;
                             lWebRoomType.BookingComRoomTypeID = R.RoomType;
                             break;
-                        case 545: // Airbnb
+                        case (int)SdlUtils.Enums.WebChannels.Airbnb:
                             lWebRoomType.AirBNBName = R.ChannelTypeName;
                             lWebRoomType.AirBNBCategory = R.ChannelTypeDescription;
                             break;
