@@ -115,7 +115,7 @@ namespace ChannelManagement
                 byte[] arrData;
                 if (SdlCache.PMS2WEB.DownloadChannelPropertyInfo1(pChannelPropertyID, out arrData))
                 {
-                    SPMS2CRS.ChannelProperty prop = new SPMS2CRS.ChannelProperty();
+                    SPMS2CRS.ChannelProperty prop;
                     using (var ms = new MemoryStream(arrData))
                     {
                         var bf = new BinaryFormatter { Binder = new CrsTypesBinder() };
@@ -235,7 +235,6 @@ namespace ChannelManagement
 
         public static bool UploadRoomTypeImage(SdlUtils.SdlImage pImage, int pVenueID, int pProductTypeID, string pImageFieldName)
         {
-            var img = new SPMS2CRS.SdlImage.ImageStruct();
             var prod = SdlCache.GetProductType(pProductTypeID);
             if (pImage != null && pImage.Image != null)
             {
@@ -258,7 +257,7 @@ namespace ChannelManagement
                 }
                 if (!prod.Save())
                     return false;
-                img = new SPMS2CRS.SdlImage.ImageStruct
+                var img = new SPMS2CRS.SdlImage.ImageStruct
                 {
                     Image = pImage.Image
                     ,TableName = "SdRoomTypes"

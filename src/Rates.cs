@@ -151,7 +151,7 @@ namespace ChannelManagement
 
                     for (int i = 0; i < pRatesSetup.Count; i++)
                     {
-                        tRateNameID = Convert.ToInt32(pRatesSetup[i].PublictRateID);
+                        tRateNameID = pRatesSetup[i].PublictRateID;
 
                         if (tRateNameID != -1)
                         {
@@ -313,14 +313,14 @@ namespace ChannelManagement
                         VenueChannel.CurrencyNumber = mVenueChannelInfo.mVenueChannel.CurrencyNumber;
                         VenueChannel.CurrencySymbol = SdlCache.CurrencyCodes.GetSymbol(VenueChannel.CurrencyNumber);
 
-                        VenueChannel.ChannelID = mChannelID = Convert.ToInt32(mVenueChannelInfo.mChannel.ChannelID);
-                        VenueChannel.RateNameID = Convert.ToInt32(pRatesSetup[0].PublictRateID);
+                        VenueChannel.ChannelID = mChannelID = mVenueChannelInfo.mChannel.ChannelID;
+                        VenueChannel.RateNameID = pRatesSetup[0].PublictRateID;
                         VenueChannel.RateName = SdhRateNames.GetRateName(VenueChannel.RateNameID);
-                        VenueChannel.RateNameID2 = Convert.ToInt32(pRatesSetup[1].PublictRateID);
+                        VenueChannel.RateNameID2 = pRatesSetup[1].PublictRateID;
                         VenueChannel.RateName2 = SdhRateNames.GetRateName(VenueChannel.RateNameID2);
-                        VenueChannel.RateNameID3 = Convert.ToInt32(pRatesSetup[2].PublictRateID);
+                        VenueChannel.RateNameID3 = pRatesSetup[2].PublictRateID;
                         VenueChannel.RateName3 = SdhRateNames.GetRateName(VenueChannel.RateNameID3);
-                        VenueChannel.RateNameID4 = Convert.ToInt32(pRatesSetup[3].PublictRateID);
+                        VenueChannel.RateNameID4 = pRatesSetup[3].PublictRateID;
                         VenueChannel.RateName4 = SdhRateNames.GetRateName(VenueChannel.RateNameID4);
                         
                         int tRateID = -1;
@@ -395,7 +395,7 @@ namespace ChannelManagement
                         Uploaded = false;
                         for (int i = 0; i < pRatesSetup.Count; i++)
                         {
-                            tRateID = Convert.ToInt32(pRatesSetup[i].PublictRateID);
+                            tRateID = pRatesSetup[i].PublictRateID;
                             if (tRateID > 0 && !UploadDRateIDs.Contains(tRateID))
                             {
                                 UploadDRateIDs.Add(tRateID);
@@ -949,7 +949,7 @@ namespace ChannelManagement
 
                 if (mRateRules != null && mRateRules.Length > 0)
                 {
-                    List<RateRule.Rule> mGroupedRateRules = mRateRules.ToList().Where(R => R.ProductTypeID == pProductTypeID).ToList().OrderBy(R => R.Guid).ToList().OrderBy(R => R.DateCreated).ToList();
+                    List<RateRule.Rule> mGroupedRateRules = mRateRules.Where(R => R.ProductTypeID == pProductTypeID).OrderBy(R => R.Guid).OrderBy(R => R.DateCreated).ToList();
 
                     List<List<RateRule.Rule>> mRuleGroups = new List<List<RateRule.Rule>>();
                     List<RateRule.Rule> mGroup = new List<RateRule.Rule>();

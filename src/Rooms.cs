@@ -118,9 +118,6 @@ namespace ChannelManagement
 									else
 									{
 										mRoomID = mRoom.RoomID;
-										var mShowCRS = mRoom.ShowCRS;
-										var mShowWebsite = mRoom.ShowWebsite;
-										var mShowIntegrator = mRoom.ShowIntegrator;
 									}
 								}
 
@@ -170,9 +167,6 @@ namespace ChannelManagement
 										else
 										{
 											mRoomID = mRoom.RoomID;
-											var mShowCRS = mRoom.ShowCRS;
-											var mShowWebsite = mRoom.ShowWebsite;
-											var mShowIntegrator = mRoom.ShowIntegrator;
 										}
 									}
 
@@ -232,9 +226,6 @@ namespace ChannelManagement
 								else
 								{
 									mRoomID = mRoom.RoomID;
-									var mShowCRS = mRoom.ShowCRS;
-									var mShowWebsite = mRoom.ShowWebsite;
-									var mShowIntegrator = mRoom.ShowIntegrator;
 								}
 							}
 
@@ -258,15 +249,12 @@ namespace ChannelManagement
 									else
 									{
 										mRoomID = mRoom.RoomID;
-										var mShowCRS = mRoom.ShowCRS;
-										var mShowWebsite = mRoom.ShowWebsite;
-										var mShowIntegrator = mRoom.ShowIntegrator;
 									}
 								}
 
 								if (mRoomID > 0)
 								{
-									var mDeleted = SdlCache.PMS2WEB.RemoveWebRoomsFromChannel(mVenueID, mChannelID, mRoomID, false, false);
+									SdlCache.PMS2WEB.RemoveWebRoomsFromChannel(mVenueID, mChannelID, mRoomID, false, false);
 								}
 							}
 						}
@@ -378,7 +366,7 @@ namespace ChannelManagement
 					var mChannelRooms = mRooms.GetChannelRoomsLinkedToChannel() ?? new List<SdlRoom.ChannelRooms>();
 					for (int i = 0; i < webRoomTypes.Length; i++)
 					{
-						var mChannelRoom = mChannelRooms.Find(R => webRoomTypes[i].ProductTypeID == SdlCache.getProductTypeID(R.ProductID));
+						var mChannelRoom = mChannelRooms.Find(R => webRoomTypes[i].ProductTypeID == SdlCache.GetProductTypeID(R.ProductID));
 						webRoomTypes[i].ChannelPropertyID = mChannelRoom.ChannelPropertyID;
 					}
 				}
@@ -390,7 +378,7 @@ namespace ChannelManagement
 
 		public static List<ChannelManagement.Classes.WebRoomType> GetWebRoomTypes(int pVenueID, int pChannelID)
 		{
-			var mWebRoomTypes = GetRoomTypesFromWeb(pVenueID, pChannelID).ToList();
+			var mWebRoomTypes = GetRoomTypesFromWeb(pVenueID, pChannelID);
 			var mRoomType = new List<ChannelManagement.Classes.WebRoomType>();
 			if (!SdlCache.ListIsNullOrEmpty(mWebRoomTypes))
 			{

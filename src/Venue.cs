@@ -117,7 +117,7 @@ namespace ChannelManagement
 
             try
             {
-                MemoryStream lMemStr = new MemoryStream();
+                MemoryStream lMemStr;
 
                 bool lSuccess = true;
 
@@ -179,7 +179,7 @@ namespace ChannelManagement
                 lVenue.DormsFrom = pVenue.DormsFrom;
                 lVenue.SharingFrom = pVenue.SharingFrom;
                 lVenue.StarGrading = pVenue.StarGrading;
-                lVenue.UseTax = ((String.IsNullOrEmpty(pVenue.VATRegNo)) ? 0 : 1) == 1;
+                lVenue.UseTax = !String.IsNullOrEmpty(pVenue.VATRegNo);
                 if (lVenue.UseTax)
                 {
                     try
@@ -215,10 +215,8 @@ namespace ChannelManagement
 
                 foreach (SdlReservationStatus lStatus in SdlCache.ReservationStatuses)
                 {
-                    string lFontColor="";
-                    string lFillColor = "";
-                    lFontColor = lStatus.FontColor.ToHtmlColor();
-                    lFillColor = lStatus.FillColor.ToHtmlColor();
+                    string lFontColor = lStatus.FontColor.ToHtmlColor();
+                    string lFillColor = lStatus.FillColor.ToHtmlColor();
 
                     switch (lStatus.ReservationStatusID)
                     {

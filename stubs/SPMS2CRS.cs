@@ -219,9 +219,6 @@ namespace SPMS2CRS
         public string ProductName;
         public string Description;
         public int DispSequence;
-        public bool ShowCRS;
-        public bool ShowWebsite;
-        public bool ShowIntegrator;
 
         [Serializable]
         public struct ChannelRooms

@@ -52,11 +52,6 @@ namespace SdlUtils
             return lProduct == null ? -1 : lProduct.ProductTypeID;
         }
 
-        public static int getProductTypeID(int pProductID)
-        {
-            return GetProductTypeID(pProductID);
-        }
-
         public static int GetMaxPax(int pProductTypeID)
         {
             var lType = GetProductType(pProductTypeID);

@@ -214,11 +214,9 @@ namespace ChannelManagement.Channels
                     if (!checkMinREQD(pChannelProperty, pInterfaceUserID, out pInterfaceUser, out pMessage) || pInterfaceUser == null)
                         return false;
                 }
-                var pPaymentTypes = SdlCache.PaymentTypes;
-
                 List<string> lPaymentTypes = new List<string>();
 
-                foreach (SdlPaymentType pPaymentType in pPaymentTypes)
+                foreach (SdlPaymentType pPaymentType in SdlCache.PaymentTypes)
                 {
                     if (pPaymentType.IsActive && pPaymentType.DispSelection)
                     {
@@ -749,10 +747,9 @@ namespace ChannelManagement.Channels
                     if (!checkMinREQD(lChannelProperty, SdlCache.ActiveVenue.InterfaceUserID, out pInterfaceUser, out pMessage) || pInterfaceUser == null)
                         return false;
 
-                    var pPaymentTypes = SdlCache.PaymentTypes;
                     List<string> lPaymentTypes = new List<string>();
 
-                    foreach (SdlPaymentType pPaymentType in pPaymentTypes)
+                    foreach (SdlPaymentType pPaymentType in SdlCache.PaymentTypes)
                     {
                         if (pPaymentType.IsActive && pPaymentType.DispSelection)
                         {

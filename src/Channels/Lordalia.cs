@@ -355,7 +355,7 @@ namespace ChannelManagement.Channels
 
             try
             {
-                List<SdlRoomType> RTs = Rooms.GetRoomTypesFromWeb(pVenueID, -1).ToList();
+                List<SdlRoomType> RTs = Rooms.GetRoomTypesFromWeb(pVenueID, -1);
 
                 foreach (RoomTypeDetails RTD in pRoomTypes)
                 {
