@@ -35,7 +35,7 @@ namespace ChannelManagement
 
         #endregion Constructor
 
-        #region Funtions
+        #region Functions
 
         public List<ComboStruct> GetChannelRateSelection()
         {
@@ -136,7 +136,7 @@ namespace ChannelManagement
                 
                 bool AllUploaded = true;
 
-                List<int> UploadDRateIDs = new List<int>();
+                List<int> UploadedRateIDs = new List<int>();
 
                 bool TaxedCategory = false;
 
@@ -249,7 +249,7 @@ namespace ChannelManagement
                                                     }
                                                 }
                                                 
-                                                if (RatesForCreation && !uploadProductToCRSPackageCatrgory(PMSProd, this.mChannelID, tProductTypeID, TaxedCategory, tProductID))
+                                                if (RatesForCreation && !uploadProductToCRSPackageCategory(PMSProd, this.mChannelID, tProductTypeID, TaxedCategory, tProductID))
                                                 {
                                                     response = new ResponseStruct() { Result = false };
                                                     response.MessageText = "Could not upload " + mVenueChannelInfo.mChannel.Name + " Package Product, " + PMSProd.Name + " - " + PMSProd.ProductID + ", please try again !";
@@ -264,9 +264,9 @@ namespace ChannelManagement
                             }
                             
                             Uploaded = false;
-                            if (!UploadDRateIDs.Contains(tRateNameID))
+                            if (!UploadedRateIDs.Contains(tRateNameID))
                             {
-                                UploadDRateIDs.Add(tRateNameID);
+                                UploadedRateIDs.Add(tRateNameID);
 
                                 Uploaded = UploadRate(tRateNameID);
                             }
@@ -396,9 +396,9 @@ namespace ChannelManagement
                         for (int i = 0; i < pRatesSetup.Count; i++)
                         {
                             tRateID = pRatesSetup[i].PublictRateID;
-                            if (tRateID > 0 && !UploadDRateIDs.Contains(tRateID))
+                            if (tRateID > 0 && !UploadedRateIDs.Contains(tRateID))
                             {
-                                UploadDRateIDs.Add(tRateID);
+                                UploadedRateIDs.Add(tRateID);
                                 Uploaded = UploadRate(tRateID);
                                 if (!Uploaded)
                                 {
@@ -1108,23 +1108,23 @@ namespace ChannelManagement
                         {
                             if (pRateRules[i].RuleValue >= 1)
                             {
-                                RateRule.Rule RateRuleForDeActivetion = pRateRules[i];
+                                RateRule.Rule RateRuleForDeActivation = pRateRules[i];
                                 mWebRateRules.Add(new RateRule
                                 {
                                     Value = 0,
                                     Updated = false,
                                     RateRuleID = -1,
-                                    VenueID = RateRuleForDeActivetion.VenueID,
-                                    ChannelID = RateRuleForDeActivetion.ChannelID,
-                                    ProductTypeID = RateRuleForDeActivetion.ProductTypeID,
-                                    PublicRateID = RateRuleForDeActivetion.PublicRateID,
-                                    CompanyRateID = RateRuleForDeActivetion.CompanyRateID,
-                                    Type = (SdlDB.RateRuleType)RateRuleForDeActivetion.RuleType,
-                                    OffsetType = RateRuleForDeActivetion.OffsetType,
-                                    FromDate = RateRuleForDeActivetion.FromDate,
-                                    ToDate = RateRuleForDeActivetion.ToDate,
-                                    IsActive = RateRuleForDeActivetion.IsActive,
-                                    Guid = RateRuleForDeActivetion.Guid
+                                    VenueID = RateRuleForDeActivation.VenueID,
+                                    ChannelID = RateRuleForDeActivation.ChannelID,
+                                    ProductTypeID = RateRuleForDeActivation.ProductTypeID,
+                                    PublicRateID = RateRuleForDeActivation.PublicRateID,
+                                    CompanyRateID = RateRuleForDeActivation.CompanyRateID,
+                                    Type = (SdlDB.RateRuleType)RateRuleForDeActivation.RuleType,
+                                    OffsetType = RateRuleForDeActivation.OffsetType,
+                                    FromDate = RateRuleForDeActivation.FromDate,
+                                    ToDate = RateRuleForDeActivation.ToDate,
+                                    IsActive = RateRuleForDeActivation.IsActive,
+                                    Guid = RateRuleForDeActivation.Guid
                                 });
                             }
                             else
@@ -1349,7 +1349,7 @@ namespace ChannelManagement
             return tProductTypeID;
         }
 
-        private bool uploadProductToCRSPackageCatrgory(SdhProduct pPMSProd, int pChannelID, int pCRSProductTypeID, bool pTaxed, int pCRSProductID)
+        private bool uploadProductToCRSPackageCategory(SdhProduct pPMSProd, int pChannelID, int pCRSProductTypeID, bool pTaxed, int pCRSProductID)
         {
             SdlProduct CRSProduct = new SdlProduct();
             CRSProduct.ProductID = pCRSProductID;
@@ -1418,7 +1418,7 @@ namespace ChannelManagement
             return PackageProductIDs;
         }
 
-        public ResponseStruct UploadPackageProducts(List<int> pPackageProductIDs, int pChannelID, int pOwnWebsiteChanneID)
+        public ResponseStruct UploadPackageProducts(List<int> pPackageProductIDs, int pChannelID, int pOwnWebsiteChannelID)
         {
             ResponseStruct response = new ResponseStruct { Result = true, MessageText = "" };
 
@@ -1491,7 +1491,7 @@ namespace ChannelManagement
                         }
                     }
                     
-                    if (RatesForCreation && !uploadProductToCRSPackageCatrgory(PMSProd, pOwnWebsiteChanneID, tProductTypeID, TaxedCategory, tProductID))
+                    if (RatesForCreation && !uploadProductToCRSPackageCategory(PMSProd, pOwnWebsiteChannelID, tProductTypeID, TaxedCategory, tProductID))
                     {
                         response = new ResponseStruct() { Result = false };
                         response.MessageText = "Could not upload Own Website Package Product, " + PMSProd.Name + " - " + PMSProd.ProductID + ", please try again !";
@@ -1785,7 +1785,7 @@ namespace ChannelManagement
             return Uploaded;
         }
 
-        #endregion Funtions
+        #endregion Functions
 
         #region Struct
 

@@ -65,38 +65,38 @@ namespace ChannelManagement
 
                 //Calendar Display
                 string[] lSplitDisplayIDs = SdlCache.ActiveVenueFromDB.CalendarDisplay.Split(new char[] { ',' });
-                int[] lDisRatesIDs = new int[lSplitDisplayIDs.Length];
+                int[] lDisplayRateIDs = new int[lSplitDisplayIDs.Length];
                 if (lSplitDisplayIDs != null && lSplitDisplayIDs.Length > 0)
                 {
                     for (int i = 0; i < lSplitDisplayIDs.Length; i++)
-                        int.TryParse(lSplitDisplayIDs[i], out lDisRatesIDs[i]);
+                        int.TryParse(lSplitDisplayIDs[i], out lDisplayRateIDs[i]);
                 }
 
                 List<SdhRateName> lRateNames = SdhRateNames.LoadAll(false, -1);
 
                 for (int i = 0; i < lRates.Count; i++)
                 {
-                    RateStruct lNewRate1 = lRates[i];
+                    RateStruct lRate = lRates[i];
 
                     for (int j = 0; j < lRateNames.Count; j++)
                     {
                         if (lRates[i].RateNameID == lRateNames[j].RateNameID)
                         {
-                            bool lHide = false;
-                            for (int k = 0; k < lDisRatesIDs.Length; k++)
+                            bool lDisplay = false;
+                            for (int k = 0; k < lDisplayRateIDs.Length; k++)
                             {
-                                if (lDisRatesIDs[k] == lRateNames[j].RateNameID)
-                                { lHide = true; }
+                                if (lDisplayRateIDs[k] == lRateNames[j].RateNameID)
+                                { lDisplay = true; }
                             }
 
 
-                            lNewRate1.Display = lHide;
-                            lNewRate1.RateName = lRateNames[j].Name;
-                            lNewRate1.RateDescription = lRateNames[j].Description;
-                            lNewRate1.LastDate = lRateNames[j].LastDate;
-                            lNewRate1.IsPackage = lRateNames[j].IsPackage;
+                            lRate.Display = lDisplay;
+                            lRate.RateName = lRateNames[j].Name;
+                            lRate.RateDescription = lRateNames[j].Description;
+                            lRate.LastDate = lRateNames[j].LastDate;
+                            lRate.IsPackage = lRateNames[j].IsPackage;
 
-                            lRates[i] = lNewRate1;
+                            lRates[i] = lRate;
                         }
                     }
                 }

@@ -145,12 +145,12 @@ namespace ChannelManagement
                 //This is not an ideal way to hard code this
                 if (bookCom)
                 {
-                    var pChannelProperties = BookingsCom.GetChannelProperties(pVenueID, -1);
-                    if ( pChannelProperties != null && pChannelProperties.Count > 0)
+                    var channelProperties = BookingsCom.GetChannelProperties(pVenueID, -1);
+                    if ( channelProperties != null && channelProperties.Count > 0)
                     {
-                        for (var i = 0; i < pChannelProperties.Count; i++)
+                        for (var i = 0; i < channelProperties.Count; i++)
                         {
-                            retVal.ChannelProperties.Add(pChannelProperties[i]);
+                            retVal.ChannelProperties.Add(channelProperties[i]);
                         }
                     }
                 }

@@ -15,7 +15,7 @@ namespace ChannelManagement.Channels
         public static SPMS2CRS.SdlDB.PropertyInfoStruct PullHotel(int pVenueID, int pChannelPropertyID, string pHotelCode, out string pMessage)
         {
 
-            SPMS2CRS.SdlDB.PropertyInfoStruct pPropertyInfo = new SPMS2CRS.SdlDB.PropertyInfoStruct();
+            SPMS2CRS.SdlDB.PropertyInfoStruct lPropertyInfo = new SPMS2CRS.SdlDB.PropertyInfoStruct();
             pMessage = string.Empty;
             try
             {
@@ -25,7 +25,7 @@ namespace ChannelManagement.Channels
                     using (MemoryStream ms = new MemoryStream(BinaryData))
                     {
                         BinaryFormatter bf = new BinaryFormatter { Binder = new CrsTypesBinder() };
-                        pPropertyInfo = (SPMS2CRS.SdlDB.PropertyInfoStruct)bf.Deserialize(ms);
+                        lPropertyInfo = (SPMS2CRS.SdlDB.PropertyInfoStruct)bf.Deserialize(ms);
                     }
                 }
             }
@@ -35,11 +35,11 @@ namespace ChannelManagement.Channels
                 SBase.Utils.WriteLog(ex, SBase.Utils.LogType.Debug);
             }
 
-            return pPropertyInfo;
+            return lPropertyInfo;
         }
         public static List<BDCPromotion> GetBDCPromotions(int pVenueID, int pChannelPropertyID)
         {
-            List<BDCPromotion> pBDCPromotions = new List<BDCPromotion>();
+            List<BDCPromotion> lPromotions = new List<BDCPromotion>();
 
             byte[] lEWIPromos = null;
 
@@ -59,7 +59,7 @@ namespace ChannelManagement.Channels
                     {
                         for (int i = 0; i < lBDCPromotions.Count; i++)
                         {
-                            pBDCPromotions.Add(BDCPromotion.Map(lBDCPromotions[i]));
+                            lPromotions.Add(BDCPromotion.Map(lBDCPromotions[i]));
                         }
                     }
                 }
@@ -69,7 +69,7 @@ namespace ChannelManagement.Channels
                 SBase.Utils.WriteLog(ex, SBase.Utils.LogType.Debug);
             }
 
-            return pBDCPromotions;
+            return lPromotions;
         }
 
         public static bool UploadBDCPromotions(List<BDCPromotion> pBDCPromotions, out string pMessage)
@@ -110,7 +110,7 @@ namespace ChannelManagement.Channels
 
         public static List<BDCOpportunity> GetBDCOpportunities(int pVenueID, int pChannelPropertyID)
         {
-            List<BDCOpportunity> pBDCOpportunities = new List<BDCOpportunity>();
+            List<BDCOpportunity> lOpportunities = new List<BDCOpportunity>();
 
             byte[] lEWIOpportunities = null;
 
@@ -130,7 +130,7 @@ namespace ChannelManagement.Channels
                     {
                         for (int i = 0; i < lBDCOpportunities.Count; i++)
                         {
-                            pBDCOpportunities.Add(BDCOpportunity.Map(lBDCOpportunities[i]));
+                            lOpportunities.Add(BDCOpportunity.Map(lBDCOpportunities[i]));
                         }
                     }
                 }
@@ -140,7 +140,7 @@ namespace ChannelManagement.Channels
                 SBase.Utils.WriteLog(ex, SBase.Utils.LogType.Debug);
             }
 
-            return pBDCOpportunities;
+            return lOpportunities;
         }
 
         public static bool UploadOpportunity(BDCOpportunity pBDCOpportunity, out string pMessage)
@@ -187,18 +187,18 @@ namespace ChannelManagement.Channels
 
         public static string GetHotelCode(int pChannelPropertyID)
         {
-            string pHotelCode = string.Empty;
+            string lHotelCode = string.Empty;
 
             try
             {
-                SdlCache.PMS2WEB.GetHotelCode1(pChannelPropertyID, out pHotelCode);
+                SdlCache.PMS2WEB.GetHotelCode1(pChannelPropertyID, out lHotelCode);
             }
             catch (Exception ex)
             {
                 SBase.Utils.WriteLog(ex, SBase.Utils.LogType.Debug);
             }
 
-            return pHotelCode;
+            return lHotelCode;
         }
 
         public static bool UploadChannelRoomTypeInfo(ChannelManagement.Classes.ChannelProperty pChannelProperty, int pInterfaceUserID, out string pMessage)
@@ -207,28 +207,28 @@ namespace ChannelManagement.Channels
 
             try
             {
-                SdlUser pInterfaceUser = new SdlUser();
+                SdlUser lInterfaceUser = new SdlUser();
 
                 if (pChannelProperty.ChannelID == (int)SdlUtils.Enums.WebChannels.Booking)
                 {
-                    if (!checkMinREQD(pChannelProperty, pInterfaceUserID, out pInterfaceUser, out pMessage) || pInterfaceUser == null)
+                    if (!checkMinREQD(pChannelProperty, pInterfaceUserID, out lInterfaceUser, out pMessage) || lInterfaceUser == null)
                         return false;
                 }
                 List<string> lPaymentTypes = new List<string>();
 
-                foreach (SdlPaymentType pPaymentType in SdlCache.PaymentTypes)
+                foreach (SdlPaymentType lPaymentType in SdlCache.PaymentTypes)
                 {
-                    if (pPaymentType.IsActive && pPaymentType.DispSelection)
+                    if (lPaymentType.IsActive && lPaymentType.DispSelection)
                     {
-                        lPaymentTypes.Add(pPaymentType.Name);
+                        lPaymentTypes.Add(lPaymentType.Name);
                     }
                 }
 
                 SPMS2CRS.SdlDB.BDCUploadStruct lBDCUploadStruct = new SPMS2CRS.SdlDB.BDCUploadStruct();
 
                 lBDCUploadStruct.VenueID = pChannelProperty.VenueID;
-                lBDCUploadStruct.GeneralFirstname = pInterfaceUser.Firstname;
-                lBDCUploadStruct.GeneralLastname = pInterfaceUser.Lastname;
+                lBDCUploadStruct.GeneralFirstname = lInterfaceUser.Firstname;
+                lBDCUploadStruct.GeneralLastname = lInterfaceUser.Lastname;
                 lBDCUploadStruct.PaymentTypes = lPaymentTypes;
                 lBDCUploadStruct.ChannelProperty = ChannelManagement.Classes.ChannelProperty.Map(pChannelProperty);
 
@@ -256,15 +256,15 @@ namespace ChannelManagement.Channels
         {
             pInterfaceUser = null;
             pMessage = string.Empty;
-            bool pFailed = false;
+            bool lFailed = false;
 
             if (pInterfaceUserID <= 0)
             {
-                if (pFailed)
+                if (lFailed)
                     pMessage += "\n";
 
                 pMessage += "Interface user not Specified";
-                pFailed = true;
+                lFailed = true;
             }
             else
             {
@@ -275,42 +275,42 @@ namespace ChannelManagement.Channels
                     pInterfaceUser = SdlCache.GetUserFromUserID(pInterfaceUserID);
                     if (pInterfaceUser == null)
                     {
-                        if (pFailed)
+                        if (lFailed)
                             pMessage += "\n";
 
                         pMessage += "Interface user not found";
-                        pFailed = true;
+                        lFailed = true;
                     }
                 }
                 if (pInterfaceUser != null)
                 {
                     if (string.IsNullOrEmpty(pInterfaceUser.Firstname))
                     {
-                        if (pFailed)
+                        if (lFailed)
                             pMessage += "\n";
 
                         pMessage += "Interface user first name not Specified";
-                        pFailed = true;
+                        lFailed = true;
                     }
 
                     if (string.IsNullOrEmpty(pInterfaceUser.Lastname))
                     {
-                        if (pFailed)
+                        if (lFailed)
                             pMessage += "\n";
 
                         pMessage += "Interface user last name not Specified";
-                        pFailed = true;
+                        lFailed = true;
                     }
                 }
             }
 
             if (string.IsNullOrEmpty(pChannelProperty.PropertyName))
             {
-                if (pFailed)
+                if (lFailed)
                     pMessage += "\n";
 
                 pMessage += "Property name not Specified";
-                pFailed = true;
+                lFailed = true;
             }
 
             if (!string.IsNullOrEmpty(pMessage))
@@ -358,16 +358,16 @@ namespace ChannelManagement.Channels
 
         public static List<ChannelManagement.Classes.ChannelProperty> GetChannelProperties(int pVenueID, int pChannelID)
         {
-            List<ChannelManagement.Classes.ChannelProperty> pChannelProperties = new List<ChannelManagement.Classes.ChannelProperty>();
+            List<ChannelManagement.Classes.ChannelProperty> lChannelProperties = new List<ChannelManagement.Classes.ChannelProperty>();
 
             try
             {
-                byte[] pBytes = null;
-                if (SdlCache.PMS2WEB.DownloadChannelPropertyInfo(pVenueID, pChannelID, out pBytes))
+                byte[] lBytes = null;
+                if (SdlCache.PMS2WEB.DownloadChannelPropertyInfo(pVenueID, pChannelID, out lBytes))
                 {
                     SPMS2CRS.ChannelProperty[] lProperties = null;
 
-                    using (MemoryStream ms = new MemoryStream(pBytes))
+                    using (MemoryStream ms = new MemoryStream(lBytes))
                     {
                         BinaryFormatter bf = new BinaryFormatter { Binder = new CrsTypesBinder() };
                         lProperties = (SPMS2CRS.ChannelProperty[])bf.Deserialize(ms);
@@ -377,7 +377,7 @@ namespace ChannelManagement.Channels
                     {
                         for (int i = 0; i < lProperties.Length; i++)
                         {
-                            pChannelProperties.Add(ChannelManagement.Classes.ChannelProperty.Map(lProperties[i]));
+                            lChannelProperties.Add(ChannelManagement.Classes.ChannelProperty.Map(lProperties[i]));
                         }
                     }
                 }
@@ -387,12 +387,12 @@ namespace ChannelManagement.Channels
                 SBase.Utils.WriteLog(ex, SBase.Utils.LogType.Debug);
             }
 
-            return pChannelProperties;
+            return lChannelProperties;
         }
 
         public static List<WebRoomType.PolicySetup> GetPolicySetups(int pVenueID, int pChannelPropertyID)
         {
-            List<WebRoomType.PolicySetup> pPolicySetups = new List<WebRoomType.PolicySetup>();
+            List<WebRoomType.PolicySetup> lPolicySetups = new List<WebRoomType.PolicySetup>();
             try
             {
                 byte[] lRatePolicyBinary;
@@ -409,11 +409,11 @@ namespace ChannelManagement.Channels
                     if (!SdlCache.ListIsNullOrEmpty(roomRateInfos))
                     {
                         List<SdhRateName> lRateNames = new List<SdhRateName>();
-                        List<SdhProductType> lProducts = new List<SdhProductType>();
+                        List<SdhProductType> lProductTypes = new List<SdhProductType>();
 
                         for (int i = 0; i < roomRateInfos.Count; i++)
                         {
-                            if (!(roomRateInfos[i].RateNameID > 0 && roomRateInfos[i].ProductTypeID > 0 && pPolicySetups.Any(P => P.RateNameID == roomRateInfos[i].RateNameID && P.ProductTypeID == roomRateInfos[i].ProductTypeID)))
+                            if (!(roomRateInfos[i].RateNameID > 0 && roomRateInfos[i].ProductTypeID > 0 && lPolicySetups.Any(P => P.RateNameID == roomRateInfos[i].RateNameID && P.ProductTypeID == roomRateInfos[i].ProductTypeID)))
                             {
                                 WebRoomType.PolicySetup lPolicySetup = WebRoomType.PolicySetup.Map(roomRateInfos[i]);
                                 if (roomRateInfos[i].RateNameID > 0)
@@ -436,22 +436,22 @@ namespace ChannelManagement.Channels
 
                                 if (roomRateInfos[i].ProductTypeID > 0)
                                 {
-                                    var lProduct = lProducts.Find(P => P.ProductTypeID == roomRateInfos[i].ProductTypeID);
-                                    if (lProduct == null || lProduct.ProductTypeID <= 0)
+                                    var lProductType = lProductTypes.Find(P => P.ProductTypeID == roomRateInfos[i].ProductTypeID);
+                                    if (lProductType == null || lProductType.ProductTypeID <= 0)
                                     {
-                                        lProduct = SdlCache.GetProductType(roomRateInfos[i].ProductTypeID);
+                                        lProductType = SdlCache.GetProductType(roomRateInfos[i].ProductTypeID);
 
-                                        if (lProduct != null && lProduct.ProductTypeID > 0)
+                                        if (lProductType != null && lProductType.ProductTypeID > 0)
                                         {
-                                            lProducts.Add(lProduct);
-                                            lPolicySetup.ProductTypeName = lProduct.Name;
+                                            lProductTypes.Add(lProductType);
+                                            lPolicySetup.ProductTypeName = lProductType.Name;
                                         }
                                     }
                                     else
-                                        lPolicySetup.ProductTypeName = lProduct.Name;
+                                        lPolicySetup.ProductTypeName = lProductType.Name;
 
                                 }
-                                pPolicySetups.Add(lPolicySetup);
+                                lPolicySetups.Add(lPolicySetup);
                             }
 
                         }
@@ -464,7 +464,7 @@ namespace ChannelManagement.Channels
             {
                 SBase.Utils.WriteLog(ex, SBase.Utils.LogType.Debug);
             }
-            return pPolicySetups;
+            return lPolicySetups;
         }
 
         public struct BookingComRoomTypeDetails
@@ -619,18 +619,18 @@ namespace ChannelManagement.Channels
             List<ChannelManagementStructs.ImageStruct> lImages = new List<ChannelManagementStructs.ImageStruct>();
             try
             {
-                var pImages = ChannelProperty.LoadGalleryImages(pVenueID, pChannelPropertyID);
+                var lGalleryImages = ChannelProperty.LoadGalleryImages(pVenueID, pChannelPropertyID);
 
-                foreach (SdlImage pImage in pImages)
+                foreach (SdlImage lGalleryImage in lGalleryImages)
                 {
-                    lImages.Add(new ChannelManagementStructs.ImageStruct() { ImageID = pImage.BDCTagID, BDCTagID = pImage.BDCTagID, Base64Image = pImage.Image.ToBase64String(), IsMain = pImage.IsMain });
+                    lImages.Add(new ChannelManagementStructs.ImageStruct() { ImageID = lGalleryImage.BDCTagID, BDCTagID = lGalleryImage.BDCTagID, Base64Image = lGalleryImage.Image.ToBase64String(), IsMain = lGalleryImage.IsMain });
                 }
 
                 if (lImages.Count <= 16)
                 {
-                    var pRemaining = (16 - lImages.Count);
+                    var lRemaining = (16 - lImages.Count);
 
-                    for (int i = 0; i < pRemaining; i++)
+                    for (int i = 0; i < lRemaining; i++)
                     {
                         lImages.Add(new ChannelManagementStructs.ImageStruct() { ImageID = -1, BDCTagID = -1, Base64Image = string.Empty, IsMain = false });
                     }
@@ -743,21 +743,21 @@ namespace ChannelManagement.Channels
                 if (pUploadToBookingCom)
                 {
                     ChannelManagement.Classes.ChannelProperty lChannelProperty = ChannelProperty.LoadChannelProperty(pChannelPropertyID);
-                    SdlUser pInterfaceUser = null;
-                    if (!checkMinREQD(lChannelProperty, SdlCache.ActiveVenue.InterfaceUserID, out pInterfaceUser, out pMessage) || pInterfaceUser == null)
+                    SdlUser lInterfaceUser = null;
+                    if (!checkMinREQD(lChannelProperty, SdlCache.ActiveVenue.InterfaceUserID, out lInterfaceUser, out pMessage) || lInterfaceUser == null)
                         return false;
 
                     List<string> lPaymentTypes = new List<string>();
 
-                    foreach (SdlPaymentType pPaymentType in SdlCache.PaymentTypes)
+                    foreach (SdlPaymentType lPaymentType in SdlCache.PaymentTypes)
                     {
-                        if (pPaymentType.IsActive && pPaymentType.DispSelection)
+                        if (lPaymentType.IsActive && lPaymentType.DispSelection)
                         {
-                            lPaymentTypes.Add(pPaymentType.Name);
+                            lPaymentTypes.Add(lPaymentType.Name);
                         }
                     }
 
-                    return ChannelProperty.UploadChannelVenueInfo(ref lChannelProperty, pInterfaceUser.Firstname, pInterfaceUser.Lastname, null, pActiveUserID, out pMessage);
+                    return ChannelProperty.UploadChannelVenueInfo(ref lChannelProperty, lInterfaceUser.Firstname, lInterfaceUser.Lastname, null, pActiveUserID, out pMessage);
                 }
 
                 return true;
@@ -771,7 +771,7 @@ namespace ChannelManagement.Channels
 
         public static ResponseStruct UploadRoomTypes(List<BookingComRoomTypeDetails> pRoomTypes, int pVenueID, int pChannelPropertyID, int pChannelID)
         {
-            string pErrorResponse = string.Empty;
+            string lErrorResponse = string.Empty;
 
             List<WebRoomType> lLordaliaWebRoomTypes = Rooms.GetWebRoomTypes(pVenueID, pChannelID);
             foreach (BookingComRoomTypeDetails R in pRoomTypes)
@@ -818,8 +818,8 @@ namespace ChannelManagement.Channels
                     lWebRoomType.TurnoverDays = R.TurnoverDays;
                     lWebRoomType.ChannelPropertyID = pChannelPropertyID;
 
-                    if (!ChannelProperty.UploadRoomTypeInfo(lWebRoomType, new RoomTypeImageStruct(), out pErrorResponse))
-                        return new ResponseStruct() { ID = -1, Result = false, MessageText = "Could not upload room types, Failed while Uploading Room Type Info,\r\n" + pErrorResponse + ",\r\n please try again !", CaptionText = "" };
+                    if (!ChannelProperty.UploadRoomTypeInfo(lWebRoomType, new RoomTypeImageStruct(), out lErrorResponse))
+                        return new ResponseStruct() { ID = -1, Result = false, MessageText = "Could not upload room types, Failed while Uploading Room Type Info,\r\n" + lErrorResponse + ",\r\n please try again !", CaptionText = "" };
 
                     for (int i = 0; i < R.Images.Count; i++)
                     {
@@ -829,13 +829,13 @@ namespace ChannelManagement.Channels
                         lImage.IsMain = R.Images[i].IsMain;
 
                         if (!ChannelProperty.UploadRoomTypeImage(lImage, pVenueID, R.ProductTypeID, "Image" + (i+1).ToString()))
-                            return new ResponseStruct() { ID = -1, Result = false, MessageText = "Could not upload room type image" + (i+1).ToString() + ", Failed while Uploading Room Type Info,\r\n" + pErrorResponse + ",\r\n please try again !", CaptionText = "" };
+                            return new ResponseStruct() { ID = -1, Result = false, MessageText = "Could not upload room type image" + (i+1).ToString() + ", Failed while Uploading Room Type Info,\r\n" + lErrorResponse + ",\r\n please try again !", CaptionText = "" };
                     }    
                 }
                 else
                 {
-                    if (!ChannelProperty.RemoveRoomTypeFromProperty(pChannelPropertyID, R.ProductTypeID, out pErrorResponse))
-                        return new ResponseStruct() { ID = -1, Result = false, MessageText = "Could not upload room types, Failed while Uploading Room Type Info,\r\n" + pErrorResponse + ",\r\n please try again !", CaptionText = "" };
+                    if (!ChannelProperty.RemoveRoomTypeFromProperty(pChannelPropertyID, R.ProductTypeID, out lErrorResponse))
+                        return new ResponseStruct() { ID = -1, Result = false, MessageText = "Could not upload room types, Failed while Uploading Room Type Info,\r\n" + lErrorResponse + ",\r\n please try again !", CaptionText = "" };
                 }
             }
 
@@ -844,26 +844,26 @@ namespace ChannelManagement.Channels
 
         public static List<AirbnbCancelReason> GetAirbnbCancelReasons(int pVenueID, int pChannelPropertyID, string pWebResNumber)
         {
-            List<AirbnbCancelReason> pAirbnbCancelReasons = new List<AirbnbCancelReason>();
+            List<AirbnbCancelReason> lAirbnbCancelReasons = new List<AirbnbCancelReason>();
 
             try
             {
-                byte[] pBytes = null;
-                if (SdlCache.PMS2WEB.GetAirBNBCancelReasons(pVenueID, pChannelPropertyID, pWebResNumber, out pBytes))
+                byte[] lBytes = null;
+                if (SdlCache.PMS2WEB.GetAirBNBCancelReasons(pVenueID, pChannelPropertyID, pWebResNumber, out lBytes))
                 {
-                    List<SPMS2CRS.AirbnbCancelReason> lSearchresults = null;
+                    List<SPMS2CRS.AirbnbCancelReason> lCancelReasons = null;
 
-                    using (MemoryStream ms = new MemoryStream(pBytes))
+                    using (MemoryStream ms = new MemoryStream(lBytes))
                     {
                         BinaryFormatter bf = new BinaryFormatter { Binder = new CrsTypesBinder() };
-                        lSearchresults = (List<SPMS2CRS.AirbnbCancelReason>)bf.Deserialize(ms);
+                        lCancelReasons = (List<SPMS2CRS.AirbnbCancelReason>)bf.Deserialize(ms);
                     }
 
-                    if (!SdlCache.ListIsNullOrEmpty(lSearchresults))
+                    if (!SdlCache.ListIsNullOrEmpty(lCancelReasons))
                     {
-                        foreach (SPMS2CRS.AirbnbCancelReason pCancelReason in lSearchresults)
+                        foreach (SPMS2CRS.AirbnbCancelReason lCancelReason in lCancelReasons)
                         {
-                            pAirbnbCancelReasons.Add(AirbnbCancelReason.Map(pCancelReason));
+                            lAirbnbCancelReasons.Add(AirbnbCancelReason.Map(lCancelReason));
                         }
                     }
                 }
@@ -873,7 +873,7 @@ namespace ChannelManagement.Channels
                 SBase.Utils.WriteLog(ex, SBase.Utils.LogType.Debug);
             }
 
-            return pAirbnbCancelReasons;
+            return lAirbnbCancelReasons;
         }
 
         public static bool CancelChannelReservation(CancelChannelRes pCancelChannelRes, out string pMessage)

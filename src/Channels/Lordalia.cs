@@ -999,13 +999,13 @@ namespace ChannelManagement.Channels
             try
             {
                 //Logo image
-                ChannelManagementStructs.ImageStruct ID = new ChannelManagementStructs.ImageStruct
+                ChannelManagementStructs.ImageStruct LogoImage = new ChannelManagementStructs.ImageStruct
                 {
                     ImageID = SdlCache.ActiveVenueFromDB.MainImageID,
                     Base64Image = (new SdlImage(SdlCache.ActiveVenueFromDB.MainImageID)).Image.ToBase64String()
                 };
 
-                Result.LogoImage = ID;
+                Result.LogoImage = LogoImage;
 
                 //Gallery Images
                 foreach (SdlImage GalleryImage in SdlImage.LoadGalleryImages())
@@ -1133,10 +1133,10 @@ namespace ChannelManagement.Channels
                 byte[] bFacilities = null;
                 if (SdlCache.PMS2WEB.GetAllRoomTypeFacilities(out bFacilities))
                 {
-                    using (MemoryStream mSpecials = new MemoryStream(bFacilities))
+                    using (MemoryStream mFacilities = new MemoryStream(bFacilities))
                     {
-                        BinaryFormatter bfSpecials = new BinaryFormatter { Binder = new CrsTypesBinder() };
-                        facilities = (List<SdlRoomType.RoomTypeFacility>)bfSpecials.Deserialize(mSpecials);
+                        BinaryFormatter bfFacilities = new BinaryFormatter { Binder = new CrsTypesBinder() };
+                        facilities = (List<SdlRoomType.RoomTypeFacility>)bfFacilities.Deserialize(mFacilities);
                     }
                 }
 
