@@ -1261,25 +1261,25 @@ namespace ChannelManagement
         {
             switch (pRuleTypeID)
             {
-                case 0:
+                case (int)SdlDB.RateRuleType.CloseRoom:
                     return "Closed";
 
-                case 3:
+                case (int)SdlDB.RateRuleType.ClosedOnArrival:
                     return "Closed On Arrival";
 
-                case 4:
+                case (int)SdlDB.RateRuleType.ClosedOnDeparture:
                     return "Closed On Departure";
 
-                case 2:
+                case (int)SdlDB.RateRuleType.MaxLOS:
                     return "Max LOS";
 
-                case 1:
+                case (int)SdlDB.RateRuleType.MinLOS:
                     return "Min LOS";
                     
-                case 6:
+                case (int)SdlDB.RateRuleType.MaxAdvance:
                     return "Max Advance";
 
-                case 5:
+                case (int)SdlDB.RateRuleType.MinAdvance:
                     return "Min Advance";
 
                 default:

@@ -17,7 +17,7 @@ namespace ChannelManagement.Tests
     public static class Pms
     {
         public const int VenueID = 7;
-        public const int Booking = 84;
+        public const int Booking = (int)WebChannels.Booking;
         public const int OwnWebsite = 2;
         public const int Standard = 5;
         public const int Package = 6;
