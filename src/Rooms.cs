@@ -420,31 +420,24 @@ namespace ChannelManagement
 			var mRoomTypes = new List<RoomTypeImageStruct>();
 			try
 			{
-				try
+				foreach (SdhProductType T in SdlCache.ProductTypes)
 				{
-					foreach (SdhProductType T in SdlCache.ProductTypes)
+					if (T.IsActive && T.ProductTypeType == Enums.ProductTypeTypes.Accommodation)
 					{
-						if (T.IsActive && T.ProductTypeType == Enums.ProductTypeTypes.Accommodation)
-						{
-							var mImage1 = T.Image1ID > 0 ? new SdlImage(T.Image1ID) : null;
-							var mImage2 = T.Image2ID > 0 ? new SdlImage(T.Image2ID) : null;
-							var mImage3 = T.Image3ID > 0 ? new SdlImage(T.Image3ID) : null;
-							var mImage4 = T.Image4ID > 0 ? new SdlImage(T.Image4ID) : null;
+						var mImage1 = T.Image1ID > 0 ? new SdlImage(T.Image1ID) : null;
+						var mImage2 = T.Image2ID > 0 ? new SdlImage(T.Image2ID) : null;
+						var mImage3 = T.Image3ID > 0 ? new SdlImage(T.Image3ID) : null;
+						var mImage4 = T.Image4ID > 0 ? new SdlImage(T.Image4ID) : null;
 
-							mRoomTypes.Add(new RoomTypeImageStruct()
-							{
-								ProductTypeID = T.ProductTypeID,
-								Image1 = mImage1,
-								Image2 = mImage2,
-								Image3 = mImage3,
-								Image4 = mImage4
-							});
-						}
+						mRoomTypes.Add(new RoomTypeImageStruct()
+						{
+							ProductTypeID = T.ProductTypeID,
+							Image1 = mImage1,
+							Image2 = mImage2,
+							Image3 = mImage3,
+							Image4 = mImage4
+						});
 					}
-				}
-				catch
-				{
-					throw;
 				}
 			}
 			catch (Exception ex) { Utils.WriteLog(ex); throw new Exception("Could not load Room types images", ex); }

@@ -1,5 +1,5 @@
 // Stand-in for the maker's SdlUtils.Enums: the enumerations the files in src/ use.
-// Booking.com (84) and Airbnb (545) are fixed by src/; the other channel numbers are this stand-in's own.
+// Booking.com (84) and Airbnb (545) are the numbers src/ was written for; the other channel numbers are this stand-in's own.
 namespace SdlUtils.Enums
 {
     public enum WebChannels
