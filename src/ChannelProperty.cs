@@ -319,20 +319,20 @@ namespace ChannelManagement
         public static List<SdlUtils.SdlImage> LoadGalleryImages(int pVenueID, int pChannelPropertyID)
         {
             var retVal = new List<SdlUtils.SdlImage>();
-            var temp = new List<SPMS2CRS.SdlImage.ImageStruct>();
+            var images = new List<SPMS2CRS.SdlImage.ImageStruct>();
             byte[] arrData = null;
             if (SdlCache.PMS2WEB.GetGalleryImages(pVenueID, pChannelPropertyID, out arrData))
             {
                 using (var ms = new MemoryStream(arrData))
                 {
                     BinaryFormatter bf = new BinaryFormatter { Binder = new CrsTypesBinder() };
-                    temp = ((SPMS2CRS.SdlImage.ImageStruct[])bf.Deserialize(ms)).ToList();
+                    images = ((SPMS2CRS.SdlImage.ImageStruct[])bf.Deserialize(ms)).ToList();
                 }
-                if (!SdlCache.ListIsNullOrEmpty(temp))
+                if (!SdlCache.ListIsNullOrEmpty(images))
                 {
-                    for (var i = 0; i < temp.Count; i++)
+                    for (var i = 0; i < images.Count; i++)
                     {
-                        retVal.Add(SdlUtils.SdlImage.Map(temp[i]));
+                        retVal.Add(SdlUtils.SdlImage.Map(images[i]));
                     }
                 }
             }
